@@ -15,7 +15,7 @@ namespace FilterWheelManager
     /// Adapts a serial-port wheel (the driver object opened on the given port) to the same
     /// interface that HSFW implements.
     /// </summary>
-    public class IFW : IFilterWheelExtensions
+    public class IFW : IFilterWheelExtensions, IAlpacaDevice
     {
         #region Properties
 
