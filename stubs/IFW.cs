@@ -62,6 +62,8 @@ namespace Optec.FilterWheels.IFW
 
         public async Task GoTo(int filter)
         {
+            if (filter < 1 || filter > NumberOfFilters)
+                throw new ArgumentOutOfRangeException(nameof(filter), "No filter " + filter + " on this wheel");
             IsMoving = true;
             await Task.Delay(50);
             CurrentFilter = filter;
