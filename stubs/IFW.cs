@@ -20,7 +20,7 @@ namespace Optec.FilterWheels.IFW
 
         public bool Connected { get; private set; }
         public string Model => "IFW";
-        public char WheelID => 'A';
+        public char WheelID { get; set; } = 'A';
         public int NumberOfFilters => 5;
         public string SerialNumber => "IFW-" + port;
         public double FirmwareVersion => 1.1;

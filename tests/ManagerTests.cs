@@ -109,6 +109,9 @@ public class ManagerTests
         wheel.SaveFilterNames('A', new Dictionary<int, string> { { 0, "Red" }, { 9, "Past the last" } });
         wheel.SaveFilterNames('B', new Dictionary<int, string> { { 1, "Blue" } });
         Assert.Equal(new[] { "Red", "Filter 2" }, wheel.Names.Take(2));
+        wheel.Instance.WheelID = 'B';
+        Assert.Equal("Filter 1", wheel.Names[0]);
+        wheel.Instance.WheelID = 'A';
         wheel.ResetNames();
         Assert.Equal(new[] { "A1", "A2", "A3", "A4", "A5" }, wheel.Names);
         Assert.Equal(new[] { "Wheel-A", "A", "IFW-COM3" }, new[] { "WheelName", "WheelID", "SerialNumber" }.Select(a => wheel.Action(a, "")));

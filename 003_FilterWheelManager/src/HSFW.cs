@@ -179,7 +179,7 @@ namespace FilterWheelManager
         {
             get
             {
-                return new List<string>();
+                return new List<string>() { "Home", "WheelName", "WheelID", "SerialNumber", "FirmwareVersion" };
             }
         }
 
@@ -206,8 +206,7 @@ namespace FilterWheelManager
                     VerifyWheel();
                     return Wheel.FirmwareVersion.ToString();
                 default:
-                    // Any unknown action name ends up here, even though SupportedActions lists no
-                    // names at all.
+                    // Any action name that SupportedActions does not list ends up here.
                     throw new NotImplementedException();
             }
         }

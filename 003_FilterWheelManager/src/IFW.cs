@@ -43,7 +43,7 @@ namespace FilterWheelManager
         {
             get
             {
-                return new List<string>();
+                return new List<string>() { "Home", "WheelName", "WheelID", "SerialNumber", "FirmwareVersion" };
             }
         }
 
@@ -52,9 +52,7 @@ namespace FilterWheelManager
             switch (actionName)
             {
                 case "Home":
-                    // The task that Home returns is not awaited here, so this action returns
-                    // before homing is done.
-                    Instance.Home();
+                    Instance.Home().Wait();
                     return string.Empty;
                 case "WheelName":
                     return $"Wheel-{Instance.WheelID}";
@@ -106,14 +104,14 @@ namespace FilterWheelManager
             string[] oldNames = Instance.Names;
             foreach (KeyValuePair<int, string> kvp in names)
             {
-                // Names change only when wheelID matches the current wheel, yet SetFilterNames is
-                // called every time with the names read before, edited or not.
+                // Names change only when wheelID matches the current wheel; the current wheel's
+                // names, edited or not, are written back to it.
                 if (kvp.Key < oldNames.Length && wheelID == Instance.WheelID)
                 {
                     oldNames[kvp.Key] = kvp.Value;
                 }
             }
-            Instance.SetFilterNames(Instance.Model, wheelID, oldNames).Wait();
+            Instance.SetFilterNames(Instance.Model, Instance.WheelID, oldNames).Wait();
         }
 
         public void Home()
