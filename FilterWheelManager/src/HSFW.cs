@@ -44,9 +44,9 @@ namespace FilterWheelManager
             }
         }
 
-        public HSFW(string serialnummber)
+        public HSFW(string serialNumber)
         {
-            SetSerialNumber = serialnummber;
+            SetSerialNumber = serialNumber;
             if (HSFWManager.FilterWheels.AttachedFilterWheels.Any(o => o.SerialNumber == SetSerialNumber))
             {
                 _wheel = HSFWManager.FilterWheels.AttachedFilterWheels.First(o => o.SerialNumber == SetSerialNumber);
@@ -193,9 +193,9 @@ namespace FilterWheelManager
                     return string.Empty;
                 case "WheelName":
                     VerifyWheel();
-                    // Wheel IDs are letters; subtracting 65 ('A') turns 'A' into 0 and 'C' into 2
+                    // Wheel IDs are letters; subtracting 'A' turns 'A' into 0 and 'C' into 2
                     // as indexes into the wheel name list.
-                    return Wheel.GetWheelNames()[Wheel.WheelID - 65];
+                    return Wheel.GetWheelNames()[Wheel.WheelID - 'A'];
                 case "WheelID":
                     VerifyWheel();
                     return Wheel.WheelID.ToString();
@@ -316,7 +316,7 @@ namespace FilterWheelManager
         public string GetWheelName(char wheelID)
         {
             // wheelID has to be 'A' or later, or the index goes negative.
-            return Wheel.GetWheelNames()[wheelID - 65];
+            return Wheel.GetWheelNames()[wheelID - 'A'];
         }
 
         public Task GoTo(short Position)
@@ -331,7 +331,7 @@ namespace FilterWheelManager
             get
             {
                 VerifyWheel();
-                return Wheel.GetWheelNames()[Wheel.WheelID - 65];
+                return Wheel.GetWheelNames()[Wheel.WheelID - 'A'];
             }
         }
 
