@@ -198,7 +198,6 @@ namespace FilterWheelManager
             get
             {
                 List<int> output = new List<int>();
-                int i = 1;
                 // Going through Names means this throws NotConnectedException when the device is
                 // not connected; every entry is 0 either way.
                 foreach (string name in Names)
@@ -211,7 +210,6 @@ namespace FilterWheelManager
                     {
                         output.Add(0);
                     }
-                    i++;
                 }
                 return output.ToArray();
             }

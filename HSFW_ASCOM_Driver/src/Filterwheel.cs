@@ -165,8 +165,7 @@ namespace ASCOM.HSFW_ASCOM_Driver
                 Version v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 // Invariant culture keeps the version as major.minor, for example "6.2", on every
                 // locale.
-                string driverInfo = "Jalrobex Local Server Driver for the HSFW. Version: " + String.Format(CultureInfo.InvariantCulture, "{0}.{1}", v.Major, v.Minor);
-                return driverInfo; 
+                return "Jalrobex Local Server Driver for the HSFW. Version: " + String.Format(CultureInfo.InvariantCulture, "{0}.{1}", v.Major, v.Minor);
             }
         }
 
@@ -175,8 +174,7 @@ namespace ASCOM.HSFW_ASCOM_Driver
             get 
             {
                 Version v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                string driverVersion = String.Format(CultureInfo.InvariantCulture, "{0}.{1}", v.Major, v.Minor);
-                return driverVersion; 
+                return String.Format(CultureInfo.InvariantCulture, "{0}.{1}", v.Major, v.Minor);
             }
         }
 
@@ -189,8 +187,7 @@ namespace ASCOM.HSFW_ASCOM_Driver
         public string Name
         {
             get {
-                string name = "HSFW Driver";
-                return name; 
+                return "HSFW Driver";
             }
         }
 
